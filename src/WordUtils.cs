@@ -13,6 +13,16 @@ public class Word
     public float weight;
 }
 
+[Serializable]
+public class Title
+{
+    public int id;
+    public string author;
+    public string subTitle;
+    public int type;
+    public int state;
+}
+
 public class WordUtils
 {
     public static string dictFilePath = @"./Assets/data.csv";
