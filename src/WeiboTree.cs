@@ -196,8 +196,8 @@ public class WeiboTree : MonoBehaviour
     private GameObject UpdateNode(TreeNode node, int layer, int layerWight, int number)
     {
         GameObject nodeObj;
-        if (weiboTree.TryGetValue(node, out nodeObj)) return null;
-        // 若节点已存在，跳过
+        if (weiboTree.TryGetValue(node, out nodeObj)) return nodeObj;
+        // 若节点已存在，跳过创建
 
         GameObject p = null;
         if (node.parent != null) weiboTree.TryGetValue(node.parent, out p);

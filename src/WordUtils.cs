@@ -42,7 +42,7 @@ public class WordUtils
             word.id = int.Parse(items[0]);
             word.type = int.Parse(items[1]);
             word.text = items[2];
-            word.weight = float.Parse(items[3]);
+            word.weight = float.Parse(items[3], System.Globalization.CultureInfo.InvariantCulture);
             words.Add(word);
         }
         sr.Close();
