@@ -25,9 +25,10 @@ public class ModelTests
         Assert.Equal(7, WordUtils.findWordsByText("停水", words).Single().id);
         Assert.Equal("水务集团", WordUtils.findTitlesByType(6, titles).Single().author);
         // 小数点是逗号的系统上权重也不变
+        System.Globalization.CultureInfo culture = System.Globalization.CultureInfo.CurrentCulture;
         System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
         Assert.Equal(0.2f, WordUtils.findWordsByText("停水", WordUtils.loadWords()).Single().weight);
-        System.Globalization.CultureInfo.CurrentCulture = System.Globalization.CultureInfo.InvariantCulture;
+        System.Globalization.CultureInfo.CurrentCulture = culture;
     }
 
     [Fact]
