@@ -166,7 +166,7 @@ public class Weibo : MonoBehaviour
 
     public void generateFace()
     {
-        for (int i = faceNum, j = 0; j < i; j++)
+        for (int j = 0; j < faceNum; j++)
         {
             GameObject f = Instantiate(faces[Random.Range(0, 5)], gameObject.transform);
             f.transform.localPosition = new Vector3(Random.Range(-2.5f, 2.5f), Random.Range(-1, -2f), -0.5f);
@@ -301,9 +301,7 @@ public class Weibo : MonoBehaviour
     private Vector3[] getBrokenLine(Vector3 start, Vector3 end, float radius, int segment)
     {
         Vector3[] pos = new Vector3[4];
-        float dx = end.x - start.y;
         float dy = end.y - start.y;
-        float mx = dx / 2;
         float my = dy / 2;
         Vector3 midFirst = new Vector3(start.x, start.y + my);
         Vector3 midLast = new Vector3(end.x, end.y - my);
@@ -317,8 +315,7 @@ public class Weibo : MonoBehaviour
 
     private Vector3 getPosition(GameObject obj)
     {
-        Vector3 pos = obj.transform.position;
-        return pos;
+        return obj.transform.position;
     }
 
     public void OnMouseEnter()

@@ -208,7 +208,6 @@ public class WeiboTree : MonoBehaviour
         weiboTree.Add(node, nodeObj);
         // 初始化游戏对象与本地对象之间的连接
 
-        System.Text.StringBuilder content = new System.Text.StringBuilder();
         setWeibo(nodeObj, node.author, string.Empty, node.subTitle, node.influence,
             node.likesCount(), node.sourceType, p);
         setLayer(nodeObj, layer, number);
