@@ -90,8 +90,7 @@ public class WordUtils
         {
             if (word.type == type) wordsTemp.Add(word);
         }
-        var sortedWord = wordsTemp.OrderByDescending(s => s.weight).ToList();
-        return sortedWord;
+        return wordsTemp.OrderByDescending(s => s.weight).ToList();
     }
 
     public static List<Word> findWordsByText(string text, List<Word> words)
